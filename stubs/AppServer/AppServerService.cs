@@ -9,7 +9,7 @@ using KNmZenbeliaBD.ServiceReference;
 
 namespace AppServer
 {
-    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession)]
+    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession, IncludeExceptionDetailInFaults = true)]
     public class AppServerService : IKNmZenbeliaWCF
     {
         private string user;
@@ -84,10 +84,11 @@ namespace AppServer
             return ProviderCall("AS_DataRequest", new object[] { ProviderName, Data });
         }
 
+        /// <summary>The contract gives this operation no known types, so the names travel as one comma-separated string.</summary>
         public object AS_GetProviderNames()
         {
             Call("AS_GetProviderNames", new object[0]);
-            return providers.ToArray<object>();
+            return string.Join(",", providers);
         }
 
         public object AS_GetParams(string ProviderName, ref object OwnerData)
