@@ -398,18 +398,17 @@ ProgId("KNmZenbeliaBD.KNmZenbelia")]
             }
             catch (CommunicationException ex)
             {
-                // Unlike the other calls, a dropped or timed-out login is not raised. It returns 0
-                // with the error text, so a caller that treats only 1 as failure will carry on.
-                // InicializaServer checks for 1 only, so such a login counts as success there too.
+                // Unlike the other calls, a dropped or timed-out login is not raised. It returns 1
+                // with the error text, so InicializaServer raises it like a refused login.
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException ex)
             {
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (Exception ex)
             {
