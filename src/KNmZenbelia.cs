@@ -92,16 +92,10 @@ ProgId("KNmZenbeliaBD.KNmZenbelia")]
             }
             catch (TimeoutException ex)
             {
-                // A timeout is retried the same way as a dropped channel. The server may already
-                // have applied the first attempt.
+                // A timeout rebuilds the channel but does not send the delta again, because the
+                // server may already have applied it.
                 InicializaServer();
-
-                object Return;
-                Return = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (Return == null)
-                    return DBNull.Value;
-                else
-                    return Return;
+                throw new COMException(ex.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -684,12 +678,10 @@ ProgId("KNmZenbeliaBD.KNmZenbelia")]
             }
             catch (TimeoutException ex)
             {
-                // A timeout is retried the same way as a dropped channel.
+                // A timeout rebuilds the channel but does not run the statement again, because the
+                // server may already have run it.
                 InicializaServer();
-                objDataOLD = (object[])pDataIN;
-                int aOLD = com.EjecutarSQL(objDataOLD, out objData, out pStError);
-                pDataOUT = objData;
-                return aOLD;
+                throw new COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {

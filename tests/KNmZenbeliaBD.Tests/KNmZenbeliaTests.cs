@@ -2,8 +2,11 @@ using System;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
+using System.Text.RegularExpressions;
+using System.Threading;
 using AppServer;
 using KNmZenbeliaBD;
 using Xunit;
@@ -52,14 +55,30 @@ namespace KNmZenbeliaBD.Tests
         }
 
         /// <summary>What the in-process stand-in prints while the action runs.</summary>
-        private static string Printed(Action action)
+        private static string Printed(Action action, StringWriter output = null)
         {
             TextWriter console = Console.Out;
-            StringWriter output = new StringWriter();
+            output = output ?? new StringWriter();
             Console.SetOut(output);
             try { action(); }
             finally { Console.SetOut(console); }
             return output.ToString();
+        }
+
+        /// <summary>Makes the stand-in answer each call a second and a half after it has printed it.</summary>
+        private sealed class SlowServer : StringWriter
+        {
+            public override void WriteLine(string value)
+            {
+                base.WriteLine(value);
+                Thread.Sleep(1500);
+            }
+        }
+
+        /// <summary>Makes the current channel wait half a second for an answer.</summary>
+        private void ShortTimeout()
+        {
+            ((IContextChannel)typeof(KNmZenbelia).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(app)).OperationTimeout = TimeSpan.FromMilliseconds(500);
         }
 
         private int Login(object user, out object dataOut, out string error)
@@ -258,6 +277,27 @@ namespace KNmZenbeliaBD.Tests
             RestartServer();
             COMException refusal = Assert.Throws<COMException>(() => app.EjecutarSQL(new object[] { "x" }, out dataOut, out error));
             Assert.Contains("Login refused", refusal.Message);
+        }
+
+        [Fact]
+        public void AnUpdateOrSQLThatTimesOutAfterTheServerGotItIsNotSentAgain()
+        {
+            int errors;
+            object owner = "o", dataOut;
+            string error;
+            Exception update = null, sql = null;
+            LoggedIn();
+            string printed = Printed(() =>
+            {
+                ShortTimeout();
+                update = Record.Exception(() => app.AS_ApplyUpdates("P", new object[] { 1 }, 0, out errors, ref owner));
+                ShortTimeout();
+                sql = Record.Exception(() => app.EjecutarSQL(new object[] { "x" }, out dataOut, out error));
+            }, new SlowServer());
+            Assert.Single(Regex.Matches(printed, "AS_ApplyUpdates user="));
+            Assert.Single(Regex.Matches(printed, "EjecutarSQL user="));
+            Assert.IsType<COMException>(update);
+            Assert.IsType<COMException>(sql);
         }
 
         [Fact]
