@@ -16,8 +16,8 @@ ProgId("KNmZenbeliaBD.KNmZenbelia")]
     public class KNmZenbelia : IServiceComFacade, Midas.IAppServer, IDisposable
     {
         /// <summary>
-        /// Replaced on every Set_Appserver call, including each reconnect. The old channel is never
-        /// closed here, so only the last one is released by Dispose.
+        /// Replaced on every Set_Appserver call, including each reconnect. The old channel is
+        /// aborted there, and the last one is released by Dispose.
         /// </summary>
         private IKNmZenbeliaWCF com ;
         string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
@@ -786,6 +786,8 @@ ProgId("KNmZenbeliaBD.KNmZenbelia")]
             g_valueA = valueA; //V2:568
             g_valueB = valueB; //V2:568
 
+            if (this.com != null)
+                ((IClientChannel)this.com).Abort();
             // The channel comes from the wrapper's Channel property. Every other call in this
             // class needs this method to have run first, otherwise com is null.
             this.com = new ServiceWrapper<IKNmZenbeliaWCF>(valueA, valueB).Channel;
