@@ -26,8 +26,8 @@ ProgId("KNmZenbeliaBD.KNmZenbelia")]
         private object g_data_in; //V2:568
         private object g_data_out; //V2:568
         private string g_Txterror; //V2:568
-        private string g_valueA; //V2:568
-        private string g_valueB; //V2:568
+        private string g_host; //V2:568
+        private string g_port; //V2:568
 
         /**
          * @summary : Esta función permite volver a inicializar el appserver con los valores que estaban almacenados en las variables globales
@@ -38,7 +38,7 @@ ProgId("KNmZenbeliaBD.KNmZenbelia")]
             // Reconnect with the endpoint values saved by the last Set_Appserver call, then log in
             // again with the data saved by the last ProgramLogin. If either was never called, the
             // stored values are null and the reconnect runs with nulls.
-            this.Set_Appserver(g_valueA, g_valueB);
+            this.Set_Appserver(g_host, g_port);
             // A login result of 1 is treated as failure and raised to the COM caller, so the retry
             // that follows never runs against an unauthenticated channel. The output and error
             // from this call overwrite the stored login results.
@@ -783,8 +783,8 @@ ProgId("KNmZenbeliaBD.KNmZenbelia")]
 
         public void Set_Appserver(string valueA, string valueB)
         {
-            g_valueA = valueA; //V2:568
-            g_valueB = valueB; //V2:568
+            g_host = valueA; //V2:568
+            g_port = valueB; //V2:568
 
             if (this.com != null)
                 ((IClientChannel)this.com).Abort();

@@ -7,16 +7,15 @@ using System.ServiceModel.Description;
 namespace KactusDiscovery
 {
     /// <summary>
-    /// Opens a session channel of contract T to the app server at net.tcp://valueA:valueB/, valueA
-    /// being the host and valueB the port.
+    /// Opens a session channel of contract T to the app server at net.tcp://host:port/.
     /// </summary>
     public class ServiceWrapper<T>
     {
         public T Channel { get; private set; }
 
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string host, string port)
         {
-            ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), "net.tcp://" + valueA + ":" + valueB + "/");
+            ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), "net.tcp://" + host + ":" + port + "/");
             KnownTypesSerializerBehavior.Apply(factory.Endpoint.Contract);
             Channel = factory.CreateChannel();
         }
