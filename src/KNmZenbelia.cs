@@ -190,12 +190,9 @@ ProgId("KNmZenbeliaBD.KNmZenbelia")]
             {
                 xArray = new object[1] { "" };
             }
-            Object Return;
-                
             try
             {
-                Return = com.AS_DataRequest(ProviderName, xArray);
-                return Return;
+                return com.AS_DataRequest(ProviderName, xArray);
             }
             catch (System.ServiceModel.FaultException ex)
             {
@@ -206,9 +203,7 @@ ProgId("KNmZenbeliaBD.KNmZenbelia")]
             {
                 InicializaServer();
 
-                Object Return2;
-                Return2 = com.AS_DataRequest(ProviderName, xArray);
-                return Return2;
+                return com.AS_DataRequest(ProviderName, xArray);
             }
             catch (TimeoutException ex)
             {
@@ -580,12 +575,7 @@ ProgId("KNmZenbeliaBD.KNmZenbelia")]
         {
             try
             {
-                object[] pDatalogic;
-                pDatalogic = (object[])pDataIN;
-                int retorno;
-
-                retorno = com.GenerarRMT(pDatalogic);
-                return retorno;
+                return com.GenerarRMT((object[])pDataIN);
             }
             catch (System.ServiceModel.FaultException ex)
             {
@@ -618,9 +608,7 @@ ProgId("KNmZenbeliaBD.KNmZenbelia")]
         {
             try
             {
-                object[] pDataOUT;
-                pDataOUT = (object[])pDataIN;
-                com.AsignaEmpresa(pDataOUT);
+                com.AsignaEmpresa((object[])pDataIN);
             }
             catch (System.ServiceModel.FaultException ex)
             {
@@ -651,16 +639,16 @@ ProgId("KNmZenbeliaBD.KNmZenbelia")]
         */
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
-            int a;
-            object[] objData,objDataOLD;
+            int retorno;
+            object[] objData;
             try
             {
                 object[] pDatalogic;
 
                 pDatalogic = (object[])pDataIN;
-                a = com.EjecutarSQL(pDatalogic, out objData, out pStError);
+                retorno = com.EjecutarSQL(pDatalogic, out objData, out pStError);
                 pDataOUT = objData;
-                return a;
+                return retorno;
             }
             catch (System.ServiceModel.FaultException ex)
             {
@@ -671,10 +659,9 @@ ProgId("KNmZenbeliaBD.KNmZenbelia")]
                 InicializaServer();
                 // The retry casts pDataIN again and sends the same data. The server may run the
                 // statement twice if the first attempt reached it.
-                objDataOLD = (object[])pDataIN;
-                int aOLD = com.EjecutarSQL(objDataOLD, out objData, out pStError);
+                retorno = com.EjecutarSQL((object[])pDataIN, out objData, out pStError);
                 pDataOUT = objData;
-                return aOLD;
+                return retorno;
             }
             catch (TimeoutException ex)
             {
